@@ -19,10 +19,7 @@ namespace RoR2
 
     public static class RoR2Content
     {
-        public static class Items
-        {
-            public static readonly ItemDef BoostHp = new(), BoostDamage = new();
-        }
+        public static class Items { public static readonly ItemDef BoostHp = new(), BoostDamage = new(); }
     }
 
     public static class DLC2Content

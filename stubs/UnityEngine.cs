@@ -60,7 +60,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time;
+        static float time;
         static readonly List<(float due, IEnumerator routine)> waiting = new();
 
         internal static void Resume(IEnumerator routine)
